@@ -62,6 +62,7 @@ namespace SendSMSByATCommand
                 System.Threading.Thread.Sleep(200);
                 Console.WriteLine("Sending: " + _tmpSMSMessage);
                 SMSPort.Write(_tmpSMSMessage + (char)26);
+                return true;
             }
             return false;
         }
