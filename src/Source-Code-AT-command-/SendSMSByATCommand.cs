@@ -70,7 +70,7 @@ namespace SendSMSByATCommand
         {
             byte[] _readBuffer = new byte[SMSPort.ReadBufferSize + 1];
             String SMSContent = null;
-            while (SMSPort.IsOpen)
+            while (_ReadPort)
             {
                 if (SMSPort.BytesToRead != 0)
                 {
@@ -86,6 +86,7 @@ namespace SendSMSByATCommand
             {
                 Console.WriteLine("Open port and start read thread");
                 SMSPort.Open();
+                _ReadPort = true;
                 ReadThread.Start();
             }
             else
@@ -97,6 +98,8 @@ namespace SendSMSByATCommand
         {
             if ((SMSPort.IsOpen == true)) //if port is open
             {
+                _ReadPort = false;
+                ReadThread.Join();
                 SMSPort.Close();
             }
         }
