@@ -1,0 +1,15 @@
+/* Stand-in for the modem-control lines, not modem code: a pseudo-terminal has no DTR or RTS,
+   so a TIOCMGET or TIOCMSET that fails with ENOTTY succeeds; other ioctls pass through. */
+#define _GNU_SOURCE
+#include <asm/ioctls.h>
+#include <dlfcn.h>
+#include <errno.h>
+
+int ioctl(int fd, unsigned long request, void *arg)
+{
+    int (*real)(int, unsigned long, void *) = dlsym(RTLD_NEXT, "ioctl");
+    int result = real(fd, request, arg);
+    if (result < 0 && errno == ENOTTY && (request == TIOCMGET || request == TIOCMSET))
+        return 0;
+    return result;
+}
