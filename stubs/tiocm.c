@@ -7,7 +7,9 @@
 
 int ioctl(int fd, unsigned long request, void *arg)
 {
-    int (*real)(int, unsigned long, void *) = dlsym(RTLD_NEXT, "ioctl");
+    static int (*real)(int, unsigned long, void *);
+    if (!real)
+        real = dlsym(RTLD_NEXT, "ioctl");
     int result = real(fd, request, arg);
     if (result < 0 && errno == ENOTTY && (request == TIOCMGET || request == TIOCMSET))
         return 0;
