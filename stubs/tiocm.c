@@ -1,5 +1,5 @@
-/* Stand-in for the modem-control lines, not modem code: a pseudo-terminal has no DTR or RTS,
-   so a TIOCMGET or TIOCMSET that fails with ENOTTY succeeds; other ioctls pass through. */
+/* Stand-in for the modem-control lines: a pseudo-terminal has no DTR or RTS, so a TIOCMGET
+   or TIOCMSET that fails with ENOTTY succeeds. */
 #define _GNU_SOURCE
 #include <asm/ioctls.h>
 #include <dlfcn.h>

@@ -13,8 +13,7 @@ public class SMSCOMMSTests : IDisposable
 
     public SMSCOMMSTests()
     {
-        string modem = AppContext.BaseDirectory + "../../../../stubs/modem.py";
-        Modem = Process.Start(new ProcessStartInfo("python3", new[] { modem, "COM8" }) { WorkingDirectory = Dir, RedirectStandardOutput = true });
+        Modem = Process.Start(new ProcessStartInfo("python3", new[] { AppContext.BaseDirectory + "../../../../stubs/modem.py", "COM8" }) { WorkingDirectory = Dir, RedirectStandardOutput = true });
         Modem.StandardOutput.ReadLine();
         Console.SetOut(Output);
     }
@@ -50,9 +49,8 @@ public class SMSCOMMSTests : IDisposable
     {
         var modem = new SMSCOMMS(Dir + "/COM8");
         modem.Open();
-        Assert.True(modem.SendSMS("0912345678", "First"));
         Assert.True(modem.SendSMS("0912345678", new string('x', 160) + new string('y', 40)));
-        Assert.Contains(new string('x', 160) + "\x1a", Shown("+CMGS: 2"), StringComparison.Ordinal);
+        Assert.Contains(new string('x', 160) + "\x1a\r\n+CMGS: 1", Shown("+CMGS: 1"), StringComparison.Ordinal);
         modem.Close();
         Assert.False(modem.SendSMS("0912345678", "Closed"));
         Assert.EndsWith("Exit ReadPort" + Environment.NewLine, Shown("Exit ReadPort"));

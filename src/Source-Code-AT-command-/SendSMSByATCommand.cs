@@ -57,8 +57,10 @@ namespace SendSMSByATCommand
             }
             if (SMSPort.IsOpen)
             {
-                Console.WriteLine("Sending: AT+CMGS=" + CellNumber + "\r");
-                SMSPort.Write("AT+CMGS=" + CellNumber + "\r");
+                SMSPort.Write("AT+CMGF=1\r"); //Text mode
+                System.Threading.Thread.Sleep(200);
+                Console.WriteLine("Sending: AT+CMGS=\"" + CellNumber + "\"\r");
+                SMSPort.Write("AT+CMGS=\"" + CellNumber + "\"\r");
                 System.Threading.Thread.Sleep(200);
                 Console.WriteLine("Sending: " + _tmpSMSMessage);
                 SMSPort.Write(_tmpSMSMessage + (char)26);
