@@ -70,14 +70,11 @@ namespace SendSMSByATCommand
         }
         void ReadPort()
         {
-            byte[] _readBuffer = new byte[SMSPort.ReadBufferSize + 1];
-            String SMSContent = null;
             while (_ReadPort)
             {
                 if (SMSPort.BytesToRead != 0)
                 {
-                    SMSContent = SMSPort.ReadExisting();
-                    Console.Write(SMSContent);
+                    Console.Write(SMSPort.ReadExisting());
                 }
             }
             Console.WriteLine("Exit ReadPort");
