@@ -81,7 +81,7 @@ namespace SendSMSByATCommand
         }
         public void Open()
         {
-            if (!(SMSPort.IsOpen == true)) //if port is not open
+            if (!SMSPort.IsOpen) //if port is not open
             {
                 Console.WriteLine("Open port and start read thread");
                 SMSPort.Open();
@@ -95,7 +95,7 @@ namespace SendSMSByATCommand
         }
         public void Close()
         {
-            if ((SMSPort.IsOpen == true)) //if port is open
+            if (SMSPort.IsOpen) //if port is open
             {
                 _ReadPort = false;
                 ReadThread.Join();
